@@ -285,7 +285,7 @@ namespace AutoupdateClient
 				if (rk != null)
 				{
 					rk.SetValue("InstallationAktiv", bInstallationAktiv, RegistryValueKind.DWord);
-					rk.SetValue("InstallationAktivSeit", dtInstallationAktivSeit, RegistryValueKind.String);
+					rk.SetValue("InstallationAktivSeit", dtInstallationAktivSeit.ToString(), RegistryValueKind.String);
 
 					rk.SetValue("DownloadVersion", sDownloadVersion, RegistryValueKind.String);
 					rk.SetValue("InstallVersion", sInstallVersion, RegistryValueKind.String);
@@ -296,9 +296,9 @@ namespace AutoupdateClient
 
 					rk.SetValue("AutomatischeInstallation", bAutomatischeInstallation, RegistryValueKind.DWord);
 
-					rk.SetValue("LetzterUpdate", dtLetzterUpdate, RegistryValueKind.String);
+					rk.SetValue("LetzterUpdate", dtLetzterUpdate.ToString(), RegistryValueKind.String);
 
-					rk.SetValue("LetzterAutoupdate", dtLetzterAutoupdate, RegistryValueKind.String);
+					rk.SetValue("LetzterAutoupdate", dtLetzterAutoupdate.ToString(), RegistryValueKind.String);
 
 					sAutoupdateServiceResponse = "<SetAutoupdateParameterResponse><error/></SetAutoupdateParameterResponse>";
 				}
