@@ -6,6 +6,7 @@ using System.Xml;
 using System.ServiceProcess;
 using System.Timers;
 using System.IO;
+using System.Security;
 using Microsoft.Win32;
 
 namespace AutoupdateClient
@@ -48,11 +49,13 @@ namespace AutoupdateClient
 		protected override void OnStart(string[] args)
 		{
 			InitCommonAutoupdateDataDir();
+			m_bGestoppt = false;
 			m_tTimer.Start();
 		}
 
 		protected override void OnStop()
 		{
+			m_bGestoppt = true;
 			System.ServiceProcess.ServiceController s = new System.ServiceProcess.ServiceController(ServiceName);
 			ServiceControllerStatus st = s.Status;
 
@@ -91,7 +94,7 @@ namespace AutoupdateClient
 				/* NOTE: there can be no logging or opening of forms here, because then the application would receive another exception, etc. -> dead lock */
 				EventLog.WriteEntry(ServiceName, "Exception: " + ex.Message.ToString(), EventLogEntryType.Error);
 			}
-			m_tTimer.Enabled = true;
+			m_tTimer.Enabled = !m_bGestoppt;
 		}
 		/// <summary>
 		/// common Autoupdate Data-Verzeichnis ermitteln und speichern
@@ -184,7 +187,7 @@ namespace AutoupdateClient
 					{
 						// kommt nach Erhalt der 3 Autoupdate-Dateien, d.h. wenn 
 						// download und überprüfungen ok sind
-						sAutoupdateServiceResponse = InstallUpdate(cnChild.InnerXml, iUpdateArt, nTimeout);
+						sAutoupdateServiceResponse = InstallUpdate(cnChild.InnerText, iUpdateArt, nTimeout);
 					}
 					else
 					{
@@ -208,7 +211,7 @@ namespace AutoupdateClient
 			catch (System.Exception exp)
 			{
 				sAutoupdateServiceResponse = "<AutoupdateServiceResponse>"
-					+ "<error>[" + ServiceName + ".ProcessAutoupdateServiceRequest] " + exp.ToString() + "</error>"
+					+ "<error>[" + ServiceName + ".ProcessAutoupdateServiceRequest] " + SecurityElement.Escape(exp.ToString()) + "</error>"
 					+ "</AutoupdateServiceResponse>";
 			}
 
@@ -299,6 +302,7 @@ namespace AutoupdateClient
 					rk.SetValue("LetzterUpdate", dtLetzterUpdate.ToString(), RegistryValueKind.String);
 
 					rk.SetValue("LetzterAutoupdate", dtLetzterAutoupdate.ToString(), RegistryValueKind.String);
+					rk.Close();
 
 					sAutoupdateServiceResponse = "<SetAutoupdateParameterResponse><error/></SetAutoupdateParameterResponse>";
 				}
@@ -309,7 +313,7 @@ namespace AutoupdateClient
 			}
 			catch (Exception ex)
 			{
-				sAutoupdateServiceResponse = "<SetAutoupdateParameterResponse><error>[" + ServiceName + ".SetProgrammAutoupdateParameter] " + ex.ToString() + "</error></SetAutoupdateParameterResponse>";
+				sAutoupdateServiceResponse = "<SetAutoupdateParameterResponse><error>[" + ServiceName + ".SetProgrammAutoupdateParameter] " + SecurityElement.Escape(ex.ToString()) + "</error></SetAutoupdateParameterResponse>";
 			}
 			return sAutoupdateServiceResponse;
 		}
@@ -459,7 +463,7 @@ namespace AutoupdateClient
 
 						sInstallUpdateResponse = "<InstallUpdateResult>"
 							+ "<status>" + Convert.ToInt32(enumAutoupdatestatus.InstallationNichtErfolgreich).ToString() + "</status>"
-							+ "<error>[" + ServiceName + ".InstallUpdate] SetupFile: '" + sSetupFile + "' hat sich innerhalb des Timeouts von " + iTimeout.ToString() + " Milli-Sekunden nicht beendet</error>"
+							+ "<error>[" + ServiceName + ".InstallUpdate] SetupFile: '" + SecurityElement.Escape(sSetupFile) + "' hat sich innerhalb des Timeouts von " + iTimeout.ToString() + " Milli-Sekunden nicht beendet</error>"
 							+ "</InstallUpdateResult>";
 					}
 					else if (setup.ExitCode == 0)
@@ -473,7 +477,7 @@ namespace AutoupdateClient
 					{
 						sInstallUpdateResponse = "<InstallUpdateResult>"
 							+ "<status>" + Convert.ToInt32(enumAutoupdatestatus.InstallationNichtErfolgreich).ToString() + "</status>"
-							+ "<error>[" + ServiceName + ".InstallUpdate] SetupFile: '" + sSetupFile + "'. Exit-Code: " + setup.ExitCode.ToString() + "</error>"
+							+ "<error>[" + ServiceName + ".InstallUpdate] SetupFile: '" + SecurityElement.Escape(sSetupFile) + "'. Exit-Code: " + setup.ExitCode.ToString() + "</error>"
 							+ "</InstallUpdateResult>";
 					}
 					System.IO.File.Delete(sSetupFileDirectory + "\\" + sSilentFile);
@@ -483,9 +487,10 @@ namespace AutoupdateClient
 			{
 				sInstallUpdateResponse = "<InstallUpdateResult>"
 					+ "<status>" + Convert.ToInt32(enumAutoupdatestatus.InstallationNichtErfolgreich).ToString() + "</status>"
-					+ "<error>[" + ServiceName + ".InstallUpdate] " + exp.ToString() + "</error>"
+					+ "<error>[" + ServiceName + ".InstallUpdate] " + SecurityElement.Escape(exp.ToString()) + "</error>"
 					+ "</InstallUpdateResult>";
 			}
+			setup.Dispose();
 
 			return sInstallUpdateResponse;
 		}
@@ -522,5 +527,10 @@ namespace AutoupdateClient
 		/// regelmässige Überprüfung auf eine AutoupdateServiceRequest
 		/// </summary>
 		private System.Timers.Timer m_tTimer;
+
+		/// <summary>
+		/// nach OnStop wird der Timer nicht wieder eingeschaltet
+		/// </summary>
+		private volatile bool m_bGestoppt;
 	}
 }
