@@ -92,7 +92,7 @@ namespace AutoupdateClient
 			catch (Exception ex)
 			{
 				/* NOTE: there can be no logging or opening of forms here, because then the application would receive another exception, etc. -> dead lock */
-				EventLog.WriteEntry(ServiceName, "Exception: " + ex.Message.ToString(), EventLogEntryType.Error);
+				EventLog.WriteEntry(ServiceName, "Exception: " + ex.Message, EventLogEntryType.Error);
 			}
 			m_tTimer.Enabled = !m_bGestoppt;
 		}
